@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Data asset that holds notes for the project, with a title, icon and sections.
+/// </summary>
+public class Readme : ScriptableObject
+{
+public Texture2D icon;
+public string title;
+public Section[] sections;
+public bool loadedLayout;
+
+[System.Serializable]
+public class Section
+{
+    public string heading, text, linkText, url;
+}
+}
