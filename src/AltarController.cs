@@ -256,8 +256,6 @@ public class AltarController : MonoBehaviour
         {
             // Fallback si faltan referencias de Cinemachine
             Debug.LogError("AltarController: Cinemachine VCam o Timeline no asignados. Activando jefe directamente.");
-            // This path also switches music and spawns the effect and sound, so those would run
-            // twice if it were ever called after the steps above.
             StartCoroutine(ActivateBossWithDelay());
         }
 
@@ -347,16 +345,6 @@ public class AltarController : MonoBehaviour
             backgroundMusicSource.loop = true;
             backgroundMusicSource.Play();
             Debug.Log("AltarController: Música de pelea del boss iniciada (fallback).");
-        }
-
-        if (activationEffectPrefab != null)
-        {
-            Instantiate(activationEffectPrefab, transform.position, Quaternion.identity);
-        }
-
-        if (activationSound != null)
-        {
-            AudioSource.PlayClipAtPoint(activationSound, transform.position);
         }
 
         yield return new WaitForSeconds(postCinematicDelay); // Continúa el tiempo de espera después de el delay post-cinemática

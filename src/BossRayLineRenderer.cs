@@ -124,6 +124,8 @@ public class BossRayLineRenderer : MonoBehaviour
     {
         if (other.CompareTag(playerTag) && !hasDealtDamage)
         {
+            other.GetComponent<PlayerController>().TakeDamage(rayDamage);
+            hasDealtDamage = true;
         }
     }
 }
