@@ -179,7 +179,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
     }
 
-    public enum KeyCode { None, E, F }
+    public enum KeyCode { E, F }
 
     /// <summary>Keys pressed or released by the host since the last frame read as down or up in the next one.</summary>
     public static class Input
