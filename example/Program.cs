@@ -94,8 +94,8 @@ Console.WriteLine($"Music: {altarController.backgroundMusicSource.clip.name}");
 // The boss wakes after the delay, stirs for 2 s, then comes for the player.
 Frames(altarController.postCinematicDelay + 3f);
 
-// Strike: sword into the boss, out again, then the attack animation's event resets it.
-for (int swing = 0; swing < 50 && SceneManager.GetActiveScene().name == "Game"; swing++)
+// Strike until the boss falls: sword into the boss, out again, then the attack animation's event resets it.
+for (int swing = 0; swing < 50 && bossController.enabled; swing++)
 {
     sword.transform.position = boss.transform.position;
     Frames(0.02f);
@@ -105,7 +105,8 @@ for (int swing = 0; swing < 50 && SceneManager.GetActiveScene().name == "Game"; 
     Frames(0.5f);
 }
 
-// The Win scene's objects.
+// The boss's death plays for 5 s, then the Win scene loads with its objects.
+Frames(5f);
 new GameObject("VictoryScreen").AddComponent<VictoryScreenManager>();
 Frames(0.02f);
 Console.WriteLine($"Scene: {SceneManager.GetActiveScene().name} | stones: {controller.currentStones} | health: {controller.currentHealth}");

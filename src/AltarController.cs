@@ -42,6 +42,8 @@ public class AltarController : MonoBehaviour
     private PlayerController player; // Referencia al script del jugador.
     private bool isActivated = false; // Previene múltiples activaciones del jefe.
     private bool isCinematicPlaying = false; // Controla si la cinemática de Cinemachine está en curso.
+    private bool interactPending = false; // Tecla de interacción pulsada en este frame, aún sin paso de física.
+    private bool interactPressed = false; // La pulsación que atiende el paso de física en curso.
 
 
     void Start()
@@ -93,10 +95,22 @@ public class AltarController : MonoBehaviour
         }
     }
 
-    
+    void Update()
+    {
+        // La tecla se lee una vez por frame; OnTriggerStay corre en cada paso de física
+        if (Input.GetKeyDown(PlayerController.pushInteractKey)) interactPending = true;
+    }
+
+    void FixedUpdate()
+    {
+        // Cada pulsación llega a un solo paso de física, aunque el frame tenga varios o ninguno
+        interactPressed = interactPending;
+        interactPending = false;
+    }
+
     /// <summary>
-    /// Runs every physics step while something stays in the trigger, so the key checks below see
-    /// GetKeyDown only on steps that happen to fall in the frame the key went down.
+    /// Runs every physics step while something stays in the trigger. A key press is read in Update
+    /// and seen by the next physics step alone.
     /// </summary>
     void OnTriggerStay(Collider other)
     {
@@ -125,7 +139,7 @@ public class AltarController : MonoBehaviour
             {
                 // Si jugador tiene al menos una stone pedirá colocación
                 DisplayInteractionMessage($"Press '{PlayerController.pushInteractKey}' to place a stone ({placedStones}/{requiredStones})");
-                if (Input.GetKeyDown(PlayerController.pushInteractKey)) // Si el jugador presiona la tecla de interacción
+                if (interactPressed) // Si el jugador presiona la tecla de interacción
                 {
                     PlaceStone();
                 }
@@ -134,7 +148,7 @@ public class AltarController : MonoBehaviour
             {
                 // This condition ensures the message is shown if all stones are placed.
                 DisplayInteractionMessage($"The altar is ready. Press'{PlayerController.pushInteractKey}' to summon the boss!");
-                if (Input.GetKeyDown(PlayerController.pushInteractKey))
+                if (interactPressed)
                 {
                     StartBossActivationSequence();
                 }

@@ -6,7 +6,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Boss state runs dormant, then awakening (2 s), then chasing; it stops to punch when in range and
-/// fires beams at half health or below. It loads the "Win" scene when health reaches 0.
+/// fires beams at half health or below. When health reaches 0 it plays its death for 5 s, then loads
+/// the "Win" scene.
 /// </summary>
 public class BossController : MonoBehaviour
 {
@@ -198,8 +199,7 @@ public class BossController : MonoBehaviour
         }
 
         // Checked every frame, so at or below half health (5 of 10 by default) a new beam starts
-        // as soon as the last finishes. rayAttackInterval is not read, so the pace is 1 s windup
-        // plus rayDuration.
+        // rayAttackInterval after the last finishes: 1 s windup, rayDuration, then the interval.
         if (!isDormant && !isAwakening && !isAttacking && currentHealth <= maxHealth * rayAttackThreshold && rayAttackCoroutine == null)
         {
             rayAttackCoroutine = StartCoroutine(RayAttackSequence());
@@ -256,12 +256,14 @@ public class BossController : MonoBehaviour
 
     public void TakeDamage(float damage)
     {
+        // Ya derrotado: los golpes siguientes no vuelven a llamar a Die
+        if (currentHealth <= 0) return;
+
         // Damage also lands during the 2 s awakening because only dormancy blocks it.
         if (!isDormant)
         {
             currentHealth -= damage;
-            // Clamped so the bar and text never show negative values. Damage after death still
-            // calls Die again unless this component has been disabled.
+            // Clamped so the bar and text never show negative values.
             currentHealth = Mathf.Max(currentHealth, 0);
             UpdateHealthBarUI();
             Debug.Log($"BossController: Jefe recibió {damage} de daño. Vida restante: {currentHealth}");
@@ -362,6 +364,8 @@ public class BossController : MonoBehaviour
         Debug.Log("BossController: Ataque de rayo finalizado. Jefe puede volver a moverse.");
         isAttacking = false;
         canMove = true;
+        // Espera el intervalo entre rayos; mientras tanto el jefe se mueve y golpea
+        yield return new WaitForSeconds(rayAttackInterval);
         rayAttackCoroutine = null;
     }
 
@@ -476,11 +480,8 @@ public class BossController : MonoBehaviour
         if (damageColorCoroutine != null) StopCoroutine(damageColorCoroutine);
         if (punchAttackCoroutine != null) StopCoroutine(punchAttackCoroutine);
 
+        // The "Win" scene loads once the death animation has played, when the boss is destroyed.
         StartCoroutine(DestroyAfterDeathAnimation(5f));
-        // Loading a scene the normal way swaps it in at the end of this frame, which destroys the
-        // boss. The death animation, sound and the 5 s destroy therefore never play out unless the
-        // boss is kept across loads.
-        SceneManager.LoadScene("Win");
     }
 
     private IEnumerator DestroyAfterDeathAnimation(float delay)
@@ -492,5 +493,6 @@ public class BossController : MonoBehaviour
 
         yield return new WaitForSeconds(delay);
         Destroy(gameObject);
+        SceneManager.LoadScene("Win");
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic; // Para usar List
 
 /// <summary>
 /// Tracks progress through correctSequence. One wrong stone resets progress to zero after
-/// resetDelay.
+/// resetDelay; steps within that delay are ignored.
 /// </summary>
 public class PuzzleManager : MonoBehaviour
 {
@@ -25,6 +25,7 @@ public class PuzzleManager : MonoBehaviour
 
     private int currentSequenceIndex = 0; // Cuántos pasos correctos se han dado hasta el momento
     private bool puzzleSolved = false;
+    private bool isResetting = false; // Evita pasos y reinicios mientras hay un reinicio pendiente
 
     void Start()
     {
@@ -54,8 +55,8 @@ public class PuzzleManager : MonoBehaviour
     public void StoneSteppedOn(PuzzleStone steppedStone)
     {
         // Stepping on a stone again after the solve does nothing, and neither does anything else
-        // later.
-        if (puzzleSolved) return;
+        // later. Steps before a pending reset has run do nothing either.
+        if (puzzleSolved || isResetting) return;
 
         // This relies on the index staying below Count. It does, because reaching Count sets
         // puzzleSolved, which the early return catches.
@@ -82,6 +83,7 @@ public class PuzzleManager : MonoBehaviour
                 // Desactiva los colliders de todas las piedras
                 foreach (PuzzleStone stone in allPuzzleStones)
                 {
+                    if (stone == null) continue; // Referencia de piedra vacía o destruida
                     Collider stoneCollider = stone.GetComponent<Collider>();
                     if (stoneCollider != null) stoneCollider.enabled = false;
                 }
@@ -93,8 +95,9 @@ public class PuzzleManager : MonoBehaviour
             Debug.Log("¡Paso Incorrecto! Reiniciando el puzzle.");
             steppedStone.SetIncorrectVisual();
             PlaySound(incorrectStepSound);
-            // currentSequenceIndex stays unchanged until the delay ends. Correct steps made during
-            // that window still advance it, and then the reset wipes them.
+            // currentSequenceIndex stays unchanged until the delay ends; steps in that window are
+            // ignored.
+            isResetting = true;
             StartCoroutine(ResetPuzzleAfterDelay());
         }
     }
@@ -102,8 +105,6 @@ public class PuzzleManager : MonoBehaviour
     IEnumerator ResetPuzzleAfterDelay()
     {
         yield return new WaitForSeconds(resetDelay);
-        // This reset happens even if the puzzle was solved during the delay, but puzzleSolved
-        // stays true, so further steps are ignored.
         currentSequenceIndex = 0;
 
         Debug.Log("PuzzleManager: Iniciando reinicio visual de todas las piedras.");
@@ -120,6 +121,7 @@ public class PuzzleManager : MonoBehaviour
                 Debug.LogWarning("PuzzleManager: Una de las referencias de piedra en allPuzzleStones es nula.");
             }
         }
+        isResetting = false;
         Debug.Log("Puzzle Reiniciado. Intenta de nuevo.");
     }
 

@@ -202,7 +202,7 @@ void Update()
             else if (distanceToPlayer <= attackRange && Time.time >= lastAttackTime + attackCooldown)
             {
                 // Solo atacar si estamos lo suficientemente cerca, no muy cerca, y el agente no está calculando una ruta que lo aleje
-                if (distanceToPlayer > minDistanceToPlayerBeforeAttack || (navMeshAgent != null && !navMeshAgent.pathPending)) 
+                if (distanceToPlayer > minDistanceToPlayerBeforeAttack && (navMeshAgent != null && !navMeshAgent.pathPending)) 
                 {
                     UpdateSlimeState(SlimeState.Attacking);
                 }

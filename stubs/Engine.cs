@@ -10,8 +10,10 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     /// <summary>
-    /// The host's side of the stand-in: one RunFrame is one frame of 0.02 s (input, Start, trigger
-    /// messages, Update, coroutines, then destroyed objects leave and a loaded scene takes over).
+    /// The host's side of the stand-in: one RunFrame is one frame of 0.02 s (input, Start, physics
+    /// steps of FixedUpdate and trigger messages, Update, coroutines, then destroyed objects leave
+    /// and a loaded scene takes over). A frame holds one physics step unless the host asks for more
+    /// or none, as a slow or fast frame does in the engine.
     /// </summary>
     public static class Engine
     {
@@ -44,7 +46,7 @@ namespace UnityEngine
             Cursor.visible = true;
         }
 
-        public static void RunFrame()
+        public static void RunFrame(int physicsSteps = 1)
         {
             frameCount++;
             Time.time = (float)(frameCount * (double)Time.deltaTime);
@@ -58,7 +60,14 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             }
-            Physics.SendTriggerMessages();
+            for (int step = 0; step < physicsSteps; step++)
+            {
+                foreach (Behaviour b in LiveBehaviours())
+                {
+                    if (b.started && b.enabled && b.gameObject.activeSelf) Send(b, "FixedUpdate");
+                }
+                Physics.SendTriggerMessages();
+            }
             foreach (Behaviour b in LiveBehaviours())
             {
                 if (b.started && b.enabled && b.gameObject.activeSelf) Send(b, "Update");

@@ -89,11 +89,16 @@ public class AltarBossTests : GameTest
 
         player.CollectStone();
         player.CollectStone();
-        Press(PlayerController.pushInteractKey);
+        // One press places one stone, whether its frame holds two physics steps or none.
+        Input.PressKey(PlayerController.pushInteractKey);
+        Engine.RunFrame(physicsSteps: 2);
+        Engine.RunFrame(physicsSteps: 2);
         Assert.That(player.currentStones, Is.EqualTo(1));
         Assert.That(Engine.sceneObjects.Single(o => o.name == "StoneVisual(Clone)").transform.position.x, Is.EqualTo(0f));
 
-        Press(PlayerController.pushInteractKey);
+        Input.PressKey(PlayerController.pushInteractKey);
+        Engine.RunFrame(physicsSteps: 0);
+        Seconds(0.04f);
         Assert.That(player.currentStones, Is.EqualTo(0));
         Assert.That(Engine.sceneObjects.Last(o => o.name == "StoneVisual(Clone)").transform.position.x, Is.EqualTo(1f));
         Assert.That(altar.interactionMessageText.text, Does.StartWith("The altar is ready"));
@@ -176,9 +181,16 @@ public class AltarBossTests : GameTest
         Assert.That(boss.healthText.text, Is.EqualTo("Ancient Guardian 5 / 10"));
         Seconds(2.2f);
         Assert.That(Count("BossRay(Clone)"), Is.EqualTo(1));
+        boss.bossAnimator.SetBool("RayAttack", false);
+        Seconds(boss.rayAttackInterval);
+        Assert.That(boss.bossAnimator.GetBool("RayAttack"), Is.False);
+        Seconds(2f);
+        Assert.That(boss.bossAnimator.GetBool("RayAttack"), Is.True);
 
         boss.TakeDamage(5f);
-        Engine.RunFrame();
+        Seconds(4.9f);
+        Assert.That(SceneManager.GetActiveScene().name, Is.Not.EqualTo("Win"));
+        Seconds(0.2f);
         Assert.That(SceneManager.GetActiveScene().name, Is.EqualTo("Win"));
     }
 

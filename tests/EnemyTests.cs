@@ -104,7 +104,7 @@ public class EnemyTests : GameTest
         Seconds(0.5f);
         Assert.That(slime.transform.position.z, Is.GreaterThan(before.z + 1f));
 
-        player.transform.position = slime.transform.position + new Vector3(0f, 0f, 1f);
+        player.transform.position = slime.transform.position + new Vector3(0f, 0f, 1.2f);
         Seconds(0.5f);
         Assert.That(player.currentHealth, Is.EqualTo(90f));
         Assert.That(slime.GetComponent<Animator>().GetBool("Attack"), Is.True);

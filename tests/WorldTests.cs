@@ -32,6 +32,10 @@ public class WorldTests : GameTest
         Touch(player.gameObject, manager.allPuzzleStones[2].gameObject);
         Assert.That(Look(1), Is.SameAs(correct));
         Assert.That(Look(3), Is.SameAs(incorrect));
+        // Steps within the reset delay count for nothing.
+        Touch(player.gameObject, manager.allPuzzleStones[1].gameObject);
+        Touch(player.gameObject, manager.allPuzzleStones[2].gameObject);
+        Assert.That(Look(2), Is.SameAs(normal));
         Seconds(manager.resetDelay);
         Assert.That(Look(1), Is.SameAs(normal));
         Assert.That(Look(3), Is.SameAs(normal));
