@@ -42,7 +42,7 @@ public class AltarController : MonoBehaviour
     private PlayerController player; // Referencia al script del jugador.
     private bool isActivated = false; // Previene múltiples activaciones del jefe.
     private bool isCinematicPlaying = false; // Controla si la cinemática de Cinemachine está en curso.
-    private bool interactPending = false; // Tecla de interacción pulsada en este frame, aún sin paso de física.
+    private bool interactPending = false; // Tecla de interacción pulsada que aún no ha llegado a un paso de física.
     private bool interactPressed = false; // La pulsación que atiende el paso de física en curso.
 
 
