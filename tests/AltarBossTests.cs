@@ -78,7 +78,6 @@ public class AltarBossTests : GameTest
         Input.SetAxis("Horizontal", 0.1f);
     }
 
-    // Job 2
     [Test]
     public void StonesMoveFromPlayerToAltarOnePressAtATime()
     {
@@ -104,7 +103,6 @@ public class AltarBossTests : GameTest
         Assert.That(altar.interactionMessageText.text, Does.StartWith("The altar is ready"));
     }
 
-    // Job 3, without a cutscene
     [Test]
     public void SummonWithoutTimelineWakesBossAfterDelay()
     {
@@ -130,7 +128,6 @@ public class AltarBossTests : GameTest
         Assert.That(altar.interactionMessageText.text, Is.Empty);
     }
 
-    // Job 3, with the cutscene
     [Test]
     public void CinematicSummonHoldsControlUntilTimelineAndDelayEnd()
     {
@@ -154,7 +151,6 @@ public class AltarBossTests : GameTest
         Assert.That(player.transform.position.x, Is.GreaterThan(0f));
     }
 
-    // Job 4
     [Test]
     public void BossWakesChasesPunchesFiresBeamsAndLoadsWin()
     {
@@ -204,7 +200,6 @@ public class AltarBossTests : GameTest
         Assert.That(player.currentHealth, Is.EqualTo(100f));
     }
 
-    // Job 5
     [Test]
     public void BeamGrowsHurtsThePlayerOnceAndIsGone()
     {

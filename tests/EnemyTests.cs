@@ -27,7 +27,6 @@ public class EnemyTests : GameTest
         return slime;
     }
 
-    // Job 6
     [Test]
     public void SwordHitsOncePerActivation()
     {
@@ -67,7 +66,6 @@ public class EnemyTests : GameTest
         Assert.That(enemy == null, Is.False);
     }
 
-    // Job 7
     [Test]
     public void SwordDestroysExplosionEnemyInMaxHealthHits()
     {
@@ -84,7 +82,6 @@ public class EnemyTests : GameTest
         Assert.That(enemy == null, Is.True);
     }
 
-    // Job 8
     [Test]
     public void SlimePatrolsChasesJumpAttacksFlashesAndDies()
     {

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 
 public class PlayerTests : GameTest
 {
-    // Job 1
     [Test]
     public void PlayerWalksIntoStoneAndCarriesIt()
     {
@@ -38,7 +37,6 @@ public class PlayerTests : GameTest
         Assert.That(player.currentStones, Is.EqualTo(1));
     }
 
-    // Job 11
     [Test]
     public void PlayerMovesWhileInControlAndDiesAtZeroHealth()
     {
@@ -87,7 +85,6 @@ public class PlayerTests : GameTest
         return tarzan;
     }
 
-    // Job 10
     [Test]
     public void GrappleHookPullsThePlayerToTheAnchor()
     {

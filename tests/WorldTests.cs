@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 
 public class WorldTests : GameTest
 {
-    // Job 9
     [Test]
     public void PuzzleOpensTheDoorOnlyForTheRightOrder()
     {
@@ -55,7 +54,6 @@ public class WorldTests : GameTest
         Assert.That(manager.enabled, Is.False);
     }
 
-    // Job 12
     [Test]
     public void RespawnZoneMovesThePlayerToItsDestination()
     {
@@ -68,7 +66,6 @@ public class WorldTests : GameTest
         Assert.That(player.transform.position.y, Is.EqualTo(2f));
     }
 
-    // Job 13
     [Test]
     public void ObjectTurnsItselfOffAfterItsSpanEachTime()
     {
@@ -86,7 +83,6 @@ public class WorldTests : GameTest
         Assert.That(go.activeSelf, Is.False);
     }
 
-    // Job 14
     [Test]
     public void OpenedDoorIsDestroyed()
     {
@@ -97,7 +93,6 @@ public class WorldTests : GameTest
         Assert.That(door == null, Is.True);
     }
 
-    // Job 15
     [Test]
     public void MenuButtonsLoadScenesAndQuit()
     {
@@ -115,7 +110,6 @@ public class WorldTests : GameTest
         Assert.That(Application.quitRequested, Is.True);
     }
 
-    // Job 16
     [Test]
     public void VictoryScreenFreesTheCursor()
     {
