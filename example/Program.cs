@@ -84,9 +84,9 @@ Console.WriteLine($"HUD: {controller.stonesText.text} | {altarController.interac
 for (int press = 0; press < 3; press++)
 {
     Input.PressKey(PlayerController.pushInteractKey);
-    Frames(0.02f);
+    Frames(Time.deltaTime);
     Input.ReleaseKey(PlayerController.pushInteractKey);
-    Frames(0.02f);
+    Frames(Time.deltaTime);
     Console.WriteLine($"HUD: {altarController.interactionMessageText.text}");
 }
 Console.WriteLine($"Music: {altarController.backgroundMusicSource.clip.name}");
@@ -98,9 +98,9 @@ Frames(altarController.postCinematicDelay + 3f);
 for (int swing = 0; swing < 50 && bossController.enabled; swing++)
 {
     sword.transform.position = boss.transform.position;
-    Frames(0.02f);
+    Frames(Time.deltaTime);
     sword.transform.position = player.transform.position + swordRest;
-    Frames(0.02f);
+    Frames(Time.deltaTime);
     swordDamage.ResetDamageDealer();
     Frames(0.5f);
 }
@@ -108,7 +108,7 @@ for (int swing = 0; swing < 50 && bossController.enabled; swing++)
 // The boss's death plays for 5 s, then the Win scene loads with its objects.
 Frames(5f);
 new GameObject("VictoryScreen").AddComponent<VictoryScreenManager>();
-Frames(0.02f);
+Frames(Time.deltaTime);
 Console.WriteLine($"Scene: {SceneManager.GetActiveScene().name} | stones: {controller.currentStones} | health: {controller.currentHealth}");
 
 // Frames, with the boss's punch animation calling its damage event.
